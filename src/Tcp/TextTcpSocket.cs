@@ -83,7 +83,7 @@ namespace PriraTor.AuthorityServer.Client.Tcp
                 // Need to ensure that we don't attempt to fill the _receiveBuffer.
                 // That is, its length may not be long enough to accept the data from the remote side.
                 bytes_to_receive = Math.Min(_receiveBuffer.Length, available_bytes);
-                bytes_received = TcpSocket.Receive(_receiveBuffer, 0, bytes_to_receive, SocketFlags.Partial);
+                bytes_received = TcpSocket.Receive(_receiveBuffer, 0, bytes_to_receive, SocketFlags.None);
                 if (bytes_received > 0)
                 {
                     // A chunk boundary can cut a UTF-16 character in half, since each chunk is

@@ -2,6 +2,7 @@
 // call, with their state in memory. X-Api-Key and Tenant-Id are not checked: no sign-in is rebuilt.
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Hosting;
 using Newtonsoft.Json;
 using NodaTime;
@@ -24,15 +25,28 @@ namespace PriraTor.AuthorityServer.StandIn
         private static readonly JsonSerializerSettings _serialiserSettings = new JsonSerializerSettings().ConfigureForNodaTime(DateTimeZoneProviders.Tzdb);
 
         private readonly WebApplication _app;
+        private readonly LicenseServer _licenseServer;
 
         /// <summary>
         /// The first address the server listens on, with the port it was given.
         /// </summary>
         public string BaseAddress { get; }
 
-        private StandInServer(WebApplication app)
+        /// <summary>
+        /// The TCP port of the licence server's stand-in, from the LicenseServerPort setting.
+        /// </summary>
+        public int LicenseServerPort
+        {
+            get
+            {
+                return _licenseServer.Port;
+            }
+        }
+
+        private StandInServer(WebApplication app, LicenseServer license_server)
         {
             _app = app;
+            _licenseServer = license_server;
             BaseAddress = app.Urls.First();
         }
 
@@ -62,7 +76,7 @@ namespace PriraTor.AuthorityServer.StandIn
             MapItemRoutes(app);
 
             await app.StartAsync().ConfigureAwait(false);
-            return new StandInServer(app);
+            return new StandInServer(app, new LicenseServer(app.Configuration.GetValue<int>("LicenseServerPort")));
         }
 
         public Task WaitForShutdownAsync()
@@ -72,6 +86,7 @@ namespace PriraTor.AuthorityServer.StandIn
 
         public async ValueTask DisposeAsync()
         {
+            _licenseServer.Dispose();
             await _app.StopAsync().ConfigureAwait(false);
             await _app.DisposeAsync().ConfigureAwait(false);
         }
