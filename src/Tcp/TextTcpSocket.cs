@@ -20,6 +20,10 @@ namespace PriraTor.AuthorityServer.Client.Tcp
         /// Bounds each read to 1024 bytes; Receive reads in chunks of at most this size.
         /// </summary>
         private readonly byte[] _receiveBuffer = new byte[1024];
+        /// <summary>
+        /// Keeps the bytes of a character cut at a chunk's end until the rest arrives.
+        /// </summary>
+        private Decoder _receiveDecoder;
         #endregion Private fields
 
         #region Contructors
@@ -78,6 +82,7 @@ namespace PriraTor.AuthorityServer.Client.Tcp
             int bytes_to_receive;
             int bytes_received = 0;
             string accumulated_string = "";
+            _receiveDecoder ??= TextEncoding.GetDecoder();
             while (available_bytes > 0)
             {
                 // Need to ensure that we don't attempt to fill the _receiveBuffer.
@@ -86,9 +91,9 @@ namespace PriraTor.AuthorityServer.Client.Tcp
                 bytes_received = TcpSocket.Receive(_receiveBuffer, 0, bytes_to_receive, SocketFlags.None);
                 if (bytes_received > 0)
                 {
-                    // A chunk boundary can cut a UTF-16 character in half, since each chunk is
-                    // decoded by itself.
-                    accumulated_string = accumulated_string + TextEncoding.GetString(_receiveBuffer, 0, bytes_received);
+                    char[] received_chars = new char[_receiveDecoder.GetCharCount(_receiveBuffer, 0, bytes_received)];
+                    _receiveDecoder.GetChars(_receiveBuffer, 0, bytes_received, received_chars, 0);
+                    accumulated_string = accumulated_string + new string(received_chars);
                 }
                 available_bytes = available_bytes - bytes_received;
             }
@@ -128,8 +133,15 @@ namespace PriraTor.AuthorityServer.Client.Tcp
         public void CloseAndDestroy()
         {
             // Shutdown throws on a socket that never connected; callers must be ready for that.
-            TcpSocket.Shutdown(SocketShutdown.Both);
-            TcpSocket.Close();
+            // Close runs all the same, so the handle is freed.
+            try
+            {
+                TcpSocket.Shutdown(SocketShutdown.Both);
+            }
+            finally
+            {
+                TcpSocket.Close();
+            }
         }
 
         public string ErrorDescription
