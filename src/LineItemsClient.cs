@@ -42,7 +42,7 @@ namespace PriraTor.AuthorityServer.Client
         /// </summary>
         public async Task<ApiResult<GridProfile>> CreateGridProfileAsync(GridProfile grid_profile)
         {
-            using (var response = await PostAsync($"api/v1/lineitems/GridProfiles", grid_profile).ConfigureAwait(false))
+            using (var response = await PostAsync("api/v1/lineitems/GridProfiles", grid_profile).ConfigureAwait(false))
             {
                 return await ProcessWebApiResponseAsync<GridProfile>(response)
                      .ConfigureAwait(false);

@@ -21,7 +21,7 @@ namespace PriraTor.AuthorityServer.Client
         /// <returns>The conflicting resource if the lock is not granted.</returns>
         public async Task<ApiResult<ResourceLockData>> LockAsync(ResourceLockData claim)
         {
-            using (var response = await PostAsync<ResourceLockData>("api/v1/locks/lock", claim).ConfigureAwait(false))
+            using (var response = await PostAsync("api/v1/locks/lock", claim).ConfigureAwait(false))
             {
                 return await ProcessResponseAsync<ResourceLockData>(response)
                     .ConfigureAwait(false);
@@ -34,7 +34,7 @@ namespace PriraTor.AuthorityServer.Client
         /// </summary>
         public async Task<ApiResult<IEnumerable<ResourceLockData>>> LockManyAsync(IEnumerable<ResourceLockData> claims)
         {
-            using (var response = await PostAsync<IEnumerable<ResourceLockData>>("api/v1/locks/lock-many", claims).ConfigureAwait(false))
+            using (var response = await PostAsync("api/v1/locks/lock-many", claims).ConfigureAwait(false))
             {
                 return await ProcessResponseAsync<IEnumerable<ResourceLockData>>(response)
                     .ConfigureAwait(false);
@@ -46,7 +46,7 @@ namespace PriraTor.AuthorityServer.Client
         /// </summary>
         public async Task<ApiResult<IEnumerable<ResourceLockData>>> LockAllAsync(IEnumerable<ResourceLockData> claims)
         {
-            using (var response = await PostAsync<IEnumerable<ResourceLockData>>("api/v1/locks/lock-all", claims).ConfigureAwait(false))
+            using (var response = await PostAsync("api/v1/locks/lock-all", claims).ConfigureAwait(false))
             {
                 return await ProcessResponseAsync<IEnumerable<ResourceLockData>>(response)
                     .ConfigureAwait(false);
@@ -58,7 +58,7 @@ namespace PriraTor.AuthorityServer.Client
         /// </summary>
         public async Task<ApiResult> ReleaseAsync(ResourceLockData resource_lock)
         {
-            using (var response = await PostAsync<ResourceLockData>("api/v1/locks/release", resource_lock).ConfigureAwait(false))
+            using (var response = await PostAsync("api/v1/locks/release", resource_lock).ConfigureAwait(false))
             {
                 return await ProcessResponseAsync(response)
                     .ConfigureAwait(false);
@@ -70,7 +70,7 @@ namespace PriraTor.AuthorityServer.Client
         /// </summary>
         public async Task<ApiResult> ReleaseManyAsync(IEnumerable<ResourceLockData> resource_locks)
         {
-            using (var response = await PostAsync<IEnumerable<ResourceLockData>>("api/v1/locks/release-many", resource_locks).ConfigureAwait(false))
+            using (var response = await PostAsync("api/v1/locks/release-many", resource_locks).ConfigureAwait(false))
             {
                 return await ProcessResponseAsync(response)
                     .ConfigureAwait(false);
